@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class DontDestroyObject : MonoBehaviour
+{
+    private void Awake()
+    {
+        DontDestroyOnLoad( gameObject );
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using TORLATIA.Net.JsonBase;
+
+public interface NetListener  {
+	void NetComp(int type, Json j);
+	void OnNetError(int type);
+}
