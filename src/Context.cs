@@ -107,6 +107,10 @@ public class Context : MonoBehaviour
     public const int ACTION_MATCH_RIGHT = 72;
     public const int ACTION_LAND = 8;
 
+    // 좀비 방향
+    public const int LEFT = 0;
+    public const int RIGHT = 1;
+
     // 결제시스템 
     public const string SDK_PRODUCT_CODE = "YOUR_PRODUCT_CODE";
     public const string SDK_PRODUCT_KEY = "YOUR_PRODUCT_KEY";

@@ -15,6 +15,8 @@ public class GameData : Singleton<GameData>
 
     private void Awake()
     {
+        SetLocalData(LocalDataManager.GetClearChapter(), LocalDataManager.GetContinueStage());
+        Singleton<UserData>.Instance.SetTotalChapter(4);
         SceneManager.sceneLoaded += (scene, loadMode) =>
         {
             IsContinue = scene.name == prevSceneName;
@@ -248,6 +250,7 @@ public class GameData : Singleton<GameData>
 
         if ((continueChapter - 1) > clearChapter)
         {
+            SetClearChapter(continueChapter - 1);
             LocalDataManager.SetClearChapter("" + (continueChapter - 1));
         }
 
