@@ -280,6 +280,7 @@ namespace TORLATIA.Net.CSGFNet
           SocketType.Dgram, ProtocolType.Udp);
         sock.ReceiveTimeout = GetTimeout();
         sock.SendTimeout = GetTimeout();
+        sock.Bind(new IPEndPoint(isIPv6 ? IPAddress.IPv6Any : IPAddress.Any, 0));
         var reqpkt = new GFPacket('C', NextSeq(), 0, reqjsn,
           isEnc, isDebug, isZip, isEncZip, sessKey);
         reqspkt = reqpkt;

@@ -14,8 +14,9 @@ namespace TORLATIA.Net.JsonBase {
         public Json Get(object key) {
             return (Json)data[key];
         }
-        public void Put(object key, Json json) {
+        public JsonObject Put(object key, Json json) {
             data[key] = json;
+            return this;
         }
 
         public String GetString(object key) {
@@ -46,23 +47,23 @@ namespace TORLATIA.Net.JsonBase {
             return j != null && j.GetBool();
         }
 
-        public void Put(object key, String value) {
-            Put(key, new JsonValue(value));
+        public JsonObject Put(object key, String value) {
+            return Put(key, new JsonValue(value));
         }
-        public void Put(object key, int value) {
-            Put(key, value + "");
+        public JsonObject Put(object key, int value) {
+            return Put(key, value + "");
         }
-        public void Put(object key, long value) {
-            Put(key, value + "");
+        public JsonObject Put(object key, long value) {
+            return Put(key, value + "");
         }
-        public void Put(object key, float value) {
-            Put(key, value + "");
+        public JsonObject Put(object key, float value) {
+            return Put(key, value + "");
         }
-        public void Put(object key, double value) {
-            Put(key, value + "");
+        public JsonObject Put(object key, double value) {
+            return Put(key, value + "");
         }
-        public void Put(object key, bool value) {
-            Put(key, value ? "true" : "false");
+        public JsonObject Put(object key, bool value) {
+            return Put(key, value ? "true" : "false");
         }
 
         public override StringBuilder ToJsonString(StringBuilder sb) {

@@ -1,0 +1,7 @@
+namespace TORLATIA.Net.JsonBase {
+    public enum JsonType {
+        OBJECT,
+        ARRAY,
+        VALUE
+    }
+}
