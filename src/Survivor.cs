@@ -1775,7 +1775,14 @@ public class Survivor : Context
             case Obstacle.ObstacleType.MatchBox:
                 collider.GetComponent<MatchBox>().Open();
                 Match match = collider.GetComponentInParent<Match>();
-                gameMgr.SetMatchBox(match.matchIndex, match.count);
+                if (match.count == 1)
+                {
+                    gameMgr.OpenMatchBoxPopup(match.matchIndex);
+                }
+                else
+                {
+                    gameMgr.SetMatchBox(match.matchIndex, match.count);
+                }
                 break;
             case Obstacle.ObstacleType.ZombieLie:
                 collider.GetComponentInParent<Zombie>().WakeUp();

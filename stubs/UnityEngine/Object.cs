@@ -4,13 +4,21 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public class Object
     {
+        private static int lastId;
+        private readonly int instanceId = ++lastId;
         internal bool destroyed;
         private string objectName = "";
+
+        public int GetInstanceID()
+        {
+            return instanceId;
+        }
 
         public virtual string name
         {
@@ -219,6 +227,11 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             return components.Find(c => type.IsInstanceOfType(c));
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return components.OfType<T>().ToArray();
         }
 
         public T GetComponentInChildren<T>()

@@ -244,6 +244,10 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
+                    if (a.GetInstanceID() > b.GetInstanceID())
+                    {
+                        (a, b) = (b, a);
+                    }
                     Rigidbody2D bodyA = a.attachedRigidbody;
                     if ((bodyA != null && bodyA == b.attachedRigidbody) || !boxes[i].Overlaps(boxes[j]))
                     {
