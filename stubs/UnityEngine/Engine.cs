@@ -67,11 +67,13 @@ namespace UnityEngine
         /// <summary>Forgets every object, asset, scene, timer and saved preference: a fresh player.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in roots.ToArray())
+            while (roots.Count > 0)
             {
-                DestroyNow(go);
+                foreach (GameObject go in roots.ToArray())
+                {
+                    DestroyNow(go);
+                }
             }
-            roots.Clear();
             scenes.Clear();
             assets.Clear();
             pendingDestroy.Clear();
@@ -84,6 +86,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.DeleteAll();
             Physics2D.Reset();
+            SceneManagement.SceneManager.Reset();
         }
 
         public static void LoadScene(string name)

@@ -256,6 +256,11 @@ namespace UnityEngine.SceneManagement
             Engine.RequestScene(sceneName, null);
         }
 
+        internal static void Reset()
+        {
+            sceneLoaded = null;
+        }
+
         internal static void RaiseLoaded(string name)
         {
             sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single);
