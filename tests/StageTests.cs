@@ -182,4 +182,119 @@ public class StageTests
         Type("press right 2.5");
         Assert.True(Play.Find<GameManager>().transform.localPosition.x > camera);
     }
+
+    [Fact]
+    public void AZombieDetectsChasesHesitatesWhileTheSurvivorHidesAndKillsOnContact()
+    {
+        Play.Stage();
+        Zombie zombie = StageObject("Zombie").GetComponent<Zombie>();
+        Play.Run(1);
+        Assert.Equal(Zombie.State.Roaming, zombie.state);
+        Play.Teleport(31);
+        Type("press right 1.3");
+        Assert.Equal(Zombie.State.Detect, zombie.state);
+        Type("wait 1.3");
+        Assert.Equal(Zombie.State.Chase, zombie.state);
+        Type("down s; wait 0.1");
+        Assert.Equal(Zombie.State.Hesitate, zombie.state);
+        Type("wait 2; up s; wait 3");
+        Assert.Equal(Zombie.State.Attack, zombie.state);
+        Assert.Equal("Die", Play.State);
+        Assert.True(Play.Unlocked(AchievementName.DieByZombie));
+        GameScene scene = Play.Find<GameScene>();
+        Type("wait 4.5");
+        Assert.True(scene == null);
+        Assert.Equal("Game", Engine.SceneName);
+    }
+
+    [Fact]
+    public void AZombieDiesInAnArmedTrapAndALyingZombieWakesUp()
+    {
+        Play.Stage();
+        Trap trap = StageObject("Trap").GetComponent<Trap>();
+        Zombie zombie = StageObject("Zombie").GetComponent<Zombie>();
+        trap.Unlock();
+        trap.transform.position = zombie.transform.position;
+        Play.Run(0.1f);
+        Assert.True(zombie.IsDied);
+        Assert.Equal(Zombie.State.Lie, zombie.state);
+        Assert.Equal(Trap.LockState.Lock, trap.lockState);
+
+        Zombie lying = StageObject("LyingZombie").GetComponent<Zombie>();
+        Play.Teleport(40.5f);
+        Type("press right 0.2; wait 2");
+        Assert.Equal(Zombie.State.Lie, lying.state);
+        Type("wait 0.7");
+        Assert.Equal(Zombie.State.Rest, lying.state);
+    }
+
+    [Fact]
+    public void AContinuePointSavesItsPlaceAndADeathRestartsThereAfterTwoSeconds()
+    {
+        Play.Stage();
+        Play.Teleport(29);
+        Type("press right 0.2");
+        Assert.Equal(1, GameData.Instance.GetContinuePoint());
+        Assert.Equal(new Vector3(30, 0, 0), GameData.Instance.GetContinueLocation());
+        Assert.Equal("Goal", Play.Animation(StageObject("ContinuePoint").transform));
+
+        Play.Teleport(33, 2);
+        Play.Survivor.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -5);
+        Type("wait 0.1; status");
+        Assert.Equal("Drop", Play.State);
+        Play.Teleport(33);
+        Play.Survivor.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        Type("wait 0.6");
+        Assert.Equal("Stand", Play.State);
+
+        Play.Teleport(33, 2);
+        Play.Survivor.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -12);
+        Type("wait 0.1");
+        Play.Teleport(33);
+        Assert.Equal("Die", Play.State);
+        Assert.True(Play.Unlocked(AchievementName.DieByFalling));
+        Type("wait 3.4");
+        Assert.Equal("Die", Play.State);
+        Type("wait 0.4; wait 2.5");
+        Assert.Equal(new Vector3(30, 0, 0), At);
+        Assert.Equal("Stand", Play.State);
+    }
+
+    [Fact]
+    public void TheSignPostClearsTheStageAndTheNextStageLoads()
+    {
+        Play.Stage();
+        Play.Teleport(48.4f);
+        Type("press right 0.1");
+        Assert.Equal("Clear", Play.State);
+        Assert.Equal("Goal", Play.Animation(StageObject("SignPost").transform));
+        Assert.Equal("Stage_1_2", GameData.Instance.GetContinueStage());
+        Type("wait 2");
+        Assert.Equal("Default(Clone)", Play.Find<PreLoading>().transform.GetChild(1).name);
+    }
+
+    [Fact]
+    public void AChaptersLastStageShowsItsEndingAndTheLastOneGoesToTheTitle()
+    {
+        Play.Start("Title");
+        GameData.Instance.SetContinueStage(3, 8);
+        Engine.LoadScene("Game");
+        Play.Run(4);
+        Play.Teleport(48.4f);
+        Type("press right 0.1");
+        Assert.NotNull(Play.Named("Ending_3_8_E(Clone)").GetComponent<GameEnding>());
+        Assert.Equal("BGM_MainTheme_1", Play.Find<SoundManager>().GetComponent<AudioSource>().clip.name);
+        Assert.True(Play.Unlocked(AchievementName.ClearChapter3));
+        Type("tap Skip; wait 2");
+        Assert.Equal("Stage_4_1", GameData.Instance.GetContinueStage());
+        Assert.Equal("Game", Engine.SceneName);
+
+        GameData.Instance.SetContinueStage(4, 8);
+        Engine.LoadScene("Game");
+        Play.Run(4);
+        Play.Teleport(48.4f);
+        Type("press right 0.1; tap Skip; wait 2");
+        Assert.Equal("Title", Engine.SceneName);
+        Assert.Equal(4, GameData.Instance.GetClearChapter());
+    }
 }
