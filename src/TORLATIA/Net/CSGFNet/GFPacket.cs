@@ -374,7 +374,7 @@ namespace TORLATIA.Net.CSGFNet
       GFPacket tmp = (GFPacket)o;
       long res = GetPser() - tmp.GetPser();
       if (res < -0xffffff00 || res > 0xffffff00)
-        return (int)(tmp.GetPser() - GetPser());
+        return Math.Sign(tmp.GetPser() - GetPser());
       return (int)res;
     }
   }//public class GFPacket
