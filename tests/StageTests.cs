@@ -297,4 +297,26 @@ public class StageTests
         Assert.Equal("Title", Engine.SceneName);
         Assert.Equal(4, GameData.Instance.GetClearChapter());
     }
+
+    [Fact]
+    public void ClimbingPicksTheAnimationByHeightAMatchBoxOfSeveralAddsThemAllAndBreathRunsOut()
+    {
+        foreach ((int height, string climb) in new[] { (2, "Climb_Middle"), (3, "Climb_High") })
+        {
+            Play.Stage();
+            StageObject("BoxTrigger").GetComponent<Box>().climbHeight = height;
+            StageObject("Match").GetComponent<Match>().count = 2;
+            Type("press right 0.9; wait 3; press right 1.2; press up");
+            Assert.Equal(climb, Play.Animation(Play.Survivor));
+        }
+        Assert.Equal(2, UserData.Instance.GetMatchCount());
+        Assert.Equal("", Popups());
+
+        Type("wait 2; down s; wait 9.5");
+        Assert.Equal("Hide", Play.State);
+        Type("wait 1");
+        Assert.Equal("Stand", Play.State);
+        Assert.InRange(Play.Find<GameScene>().breatheImg.color.a, 0.85f, 1f);
+        Type("up s");
+    }
 }
