@@ -80,7 +80,13 @@ public class SceneTests
     {
         Play.Start("Title");
         GameData.Instance.SetContinueStage(1, 3);
-        GameData.Instance.Clear();
+        Engine.LoadScene("Game");
+        Play.Run(4);
+        Play.Survivor.transform.localPosition = new Vector3(48.4f, 0, 0);
+        Play.Key(KeyCode.RightArrow, 0.1f);
+        Play.Run(2);
+        Assert.Equal(("Game", "Stage_2_1"), (Engine.SceneName, GameData.Instance.GetContinueStage()));
+        Assert.Equal("Chapter_2_E", Play.Find<GameIntro>().GetComponent<Image>().sprite.name);
         Engine.LoadScene("Chapter");
         Play.Run(1);
         ChapterScene scene = Play.Find<ChapterScene>();

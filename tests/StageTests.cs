@@ -174,6 +174,7 @@ public class StageTests
         Assert.True(Play.Unlocked(AchievementName.UseMatch));
         Type("wait 4; down s; wait 2");
         Assert.Equal("Hide_Stop", Play.Animation(Play.Survivor));
+        Assert.Contains(Play.Find<SoundManager>().GetComponents<AudioSource>(), a => a.isPlaying && a.loop && a.clip.name == "Survivor_Hide_HeartBeat");
         Assert.Equal(0.2f, Play.Find<GameScene>().breatheImg.color.a, 1);
         Type("up s");
         Assert.Equal("Stand", Play.State);
@@ -232,6 +233,9 @@ public class StageTests
     public void AContinuePointSavesItsPlaceAndADeathRestartsThereAfterTwoSeconds()
     {
         Play.Stage();
+        Type("press right 0.9; wait 3");
+        Play.Teleport(12.6f);
+        Type("press right 0.4; down d; wait 1.2; up d");
         Play.Teleport(29);
         Type("press right 0.2");
         Assert.Equal(1, GameData.Instance.GetContinuePoint());
@@ -258,6 +262,9 @@ public class StageTests
         Type("wait 0.4; wait 2.5");
         Assert.Equal(new Vector3(30, 0, 0), At);
         Assert.Equal("Stand", Play.State);
+        Assert.Equal(1, UserData.Instance.GetMatchCount());
+        Assert.False(StageObject("Match").activeSelf);
+        Assert.True(StageObject("Lever").GetComponent<Lever>().isOpen);
     }
 
     [Fact]
