@@ -35,11 +35,6 @@ namespace UnityEngine
         {
             sleeping = false;
         }
-
-        public bool IsSleeping()
-        {
-            return sleeping;
-        }
     }
 
     public class Collider2D : Behaviour

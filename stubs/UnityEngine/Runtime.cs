@@ -32,7 +32,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Return, Escape, Space, A, D, S,
+        None, Return, Escape, A, D, S,
         UpArrow, DownArrow, RightArrow, LeftArrow,
         JoystickButton0, JoystickButton1, JoystickButton2, JoystickButton3,
         JoystickButton4, JoystickButton5, JoystickButton6, JoystickButton7
@@ -48,11 +48,6 @@ namespace UnityEngine
         internal static string[] joysticks = new string[0];
 
         public static bool anyKey { get { return held.Count > 0; } }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return held.Contains(key);
-        }
 
         public static bool GetKeyDown(KeyCode key)
         {
