@@ -54,7 +54,7 @@ public class ChapterScrolling : MonoBehaviour
             int value = index / countOfItemsInScreen;
 
             var x = Mathf.Max(-(initialTargetPosX + target.sizeDelta.x - (widthPerItems * countOfItemsInScreen * value)), initialTargetPosX - (widthPerItems * countOfItemsInScreen * value));
-            targetPos = Vector2.right * x;
+            targetPos = new Vector2(x, targetPos.y);
             scrollingTime = 0;
         }
 

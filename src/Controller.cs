@@ -139,6 +139,6 @@ public class Controller : Singleton<Controller>
         Input.GetKeyDown(KeyCode.Escape)
     );
 
-    public bool GetButtonDownAnyKey() => Input.anyKey;
+    public bool GetButtonDownAnyKey() => Input.anyKeyDown;
     public bool GetAcelerationButton() => false;
 }

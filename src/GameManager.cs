@@ -367,7 +367,8 @@ public class GameManager : Context
         {
             StartAction("Match");
         }
-        else if (Controller.Instance.GetButtonUp_Left())
+
+        if (Controller.Instance.GetButtonUp_Left())
         {
             StopMove("Left");
         }

@@ -60,7 +60,7 @@ public class PlaybackRawImage : MonoBehaviour
 
 	private IEnumerator WaitForFirstFrame()
 	{
-		if (!m_Player.isPrepared)
+		while (!m_Player.isPrepared)
 		{
 			yield return null;
 		}

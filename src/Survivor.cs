@@ -1221,6 +1221,9 @@ public class Survivor : Context
                 case 3:
                     climbType = CLIMB_JUMP;
                     break;
+                default:
+                    Stand();
+                    return;
             }
             soundMgr.PlayEffectSound("Survivor_Box_Climb");
             climbCoefficientType = direction - 1;
@@ -1824,7 +1827,6 @@ public class Survivor : Context
                 }
                 break;
             case Obstacle.ObstacleType.Box:
-                InitializeFlag();
                 if (canHold == true && 
                     holdObject != null && 
                     holdObject.gameObject == collider.GetComponent<Obstacle>().gameObject)
@@ -1837,6 +1839,7 @@ public class Survivor : Context
                     holdObject.main.transform.SetParent(stage.transform); 
                     holdObject = null;
                 }
+                InitializeFlag();
                 break;
             case Obstacle.ObstacleType.Bottom:
                 if (state != State.Ladder)

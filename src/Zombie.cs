@@ -413,7 +413,10 @@ public class Zombie : Context
         if (tag.type == Tag.Type.Survivor)
         {
             isNearby = false;
-            Hesitate();
+            if (isFind)
+            {
+                Hesitate();
+            }
         }
     }
 

@@ -308,7 +308,8 @@ public class StageTests
     [Fact]
     public void ClimbingPicksTheAnimationByHeightAMatchBoxOfSeveralAddsThemAllAndBreathRunsOut()
     {
-        foreach ((int height, string climb) in new[] { (2, "Climb_Middle"), (3, "Climb_High") })
+        // a box 4 higher than the survivor is not climbed: it stays ready to hold it
+        foreach ((int height, string climb) in new[] { (4, "Ready_Hold"), (2, "Climb_Middle"), (3, "Climb_High") })
         {
             Play.Stage();
             StageObject("BoxTrigger").GetComponent<Box>().climbHeight = height;

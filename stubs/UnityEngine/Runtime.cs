@@ -47,7 +47,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         internal static string[] joysticks = new string[0];
 
-        public static bool anyKey { get { return held.Count > 0; } }
+        public static bool anyKeyDown { get { return down.Count > 0; } }
 
         public static bool GetKeyDown(KeyCode key)
         {
