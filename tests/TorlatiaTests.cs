@@ -150,6 +150,11 @@ public class TorlatiaTests
         Assert.True(wire.Size() == 1 && wire.Get(key) != null, "body on the wire: " + wire.ToJsonString());
         GFPacket q = GFPacket.Deserialize(bytes, false, enc, false, zip, enc && zip, true);
         Assert.Equal(plain, q.GetJsn().ToJsonString());
+
+        // read from a stream, the body is the decoded one
+        bytes = new GFPacket('E', 5, 0, Json.Parse(plain), enc, false, zip, enc && zip).Serialize();
+        q = GFPacket.Receive(new System.IO.MemoryStream(bytes), 1000, null, enc, false, zip, enc && zip);
+        Assert.Equal(plain, Encoding.UTF8.GetString(q.GetBody()));
     }
 
     private static GFPacket Pkt(long ser) => new GFPacket('E', ser, 0, null, false, false, false, false);
@@ -294,6 +299,66 @@ public class TorlatiaTests
         net.SendEvent(new JsonObject().Put("n", 3));
         Assert.True(h.Wait(l => l.Count >= 5, 5000));
         Assert.Equal(new[] { "connected test", "response", "event {\"n\":\"1\"}", "event {\"n\":\"2\"}", "event {\"n\":\"3\"}" }, h.Log);
+        net.Close();
+    }
+
+    [Fact]
+    public void GFNet_BalancerReplyInPiecesIsReadWhole_UnansweredConnectTimesOut()
+    {
+        using Server server = new Server();
+        int udpPort = int.Parse(server.Out.Log[0].Split(' ')[2]);
+        TcpListener balancer = new TcpListener(IPAddress.Loopback, 0);
+        balancer.Start();
+        new Thread(() =>
+        {
+            using TcpClient client = balancer.AcceptTcpClient();
+            NetworkStream s = client.GetStream();
+            byte[] len = new byte[5];
+            StrUtils.Read(s, len);
+            StrUtils.Read(s, new byte[StrUtils.HexToLong(len)]);
+            byte[] body = Encoding.ASCII.GetBytes("{\"ipAddr\":\"127.0.0.1\",\"portNo\":" + udpPort + "}");
+            byte[] reply = StrUtils.ToHexBytes(body.Length, 5).Concat(body).ToArray();
+            try
+            {
+                foreach (byte[] piece in new[] { reply[..3], reply[3..12], reply[12..] })
+                {
+                    s.Write(piece);
+                    Thread.Sleep(100);
+                }
+                Thread.Sleep(1000);
+            }
+            catch (System.IO.IOException)
+            {
+            }
+        }) { IsBackground = true }.Start();
+        Handler h = new Handler();
+        GFNet net = Connect(((IPEndPoint)balancer.LocalEndpoint).Port, h, 5000);
+        Assert.Equal("connected test", h.Log[0]);
+        net.Close();
+        balancer.Stop();
+
+        // a listener whose queue is full never answers a connect
+        using Socket full = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        full.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        full.Listen(0);
+        using Socket queued = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        queued.Connect(full.LocalEndPoint);
+        Socket late = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        bool? connected = null;
+        Thread connect = new Thread(() => connected = late.ConnectTimeouted("127.0.0.1", ((IPEndPoint)full.LocalEndPoint).Port, 500));
+        connect.IsBackground = true;
+        connect.Start();
+        Assert.True(connect.Join(5000) && connected == false, "connect did not time out");
+    }
+
+    [Fact]
+    public void GFNet_IdleConnectionReconnectsWithTheFirstRequest()
+    {
+        using Server server = new Server();
+        GFNet net = GFNet.Create("127.0.0.1", server.Port, GFNetType.UDP, new Handler(), 2000);
+        net.Connect(new JsonObject().Put("svcaId", "test").Put("userKey", "u1"), r => { });
+        Assert.True(server.Out.Wait(l => l.Count(s => s.StartsWith("<- C") && s.Contains("\"userKey\":\"u1\"")) >= 2, 15000),
+            "no reconnect with the first request");
         net.Close();
     }
 

@@ -133,6 +133,7 @@ public class XObjectPool : System.IDisposable,System.Collections.IEnumerable {
 				GameObject.Destroy (tmp.gameObject);
 			}
 		}
+		GameObject.Destroy (group);
 		xObjList = null;
 	}
 

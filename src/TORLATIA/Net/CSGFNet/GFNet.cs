@@ -165,6 +165,7 @@ namespace TORLATIA.Net.CSGFNet {
 
 				lastCheck = 0;
 				checker = null;
+				interrupted = false;
 
 				isInformed = false;
 
@@ -230,7 +231,7 @@ namespace TORLATIA.Net.CSGFNet {
 
 		void ConnectBalancer() {
 			lock (this) {
-				if (raddr == null || rport == -1) {
+				if (!isIPv6 && (raddr == null || rport == -1)) {
 					Socket socket = null;
 					Stream ins = null;
 
@@ -253,14 +254,14 @@ namespace TORLATIA.Net.CSGFNet {
 							StrUtils.Write (ins, buf);
 
 							buf = new byte[5];
-							ins.Read (buf, 0, 5);
+							StrUtils.Read (ins, buf);
 							long rawSize = StrUtils.HexToLong (buf);
 							if (rawSize < 0 || rawSize > MAXPKTSZ) {
 								throw new Exception ("invalid response size: " + rawSize);
 							}
 							int size = (int)rawSize; 
 							buf = new byte[size];
-							ins.Read (buf, 0, size);
+							StrUtils.Read (ins, buf);
 							String jsonStr = NETCHARSET.GetString (buf);
 							Console.WriteLine ("received ->" + jsonStr);
 							JsonObject res = (JsonObject) Json.Parse (jsonStr);
@@ -319,14 +320,14 @@ namespace TORLATIA.Net.CSGFNet {
 							StrUtils.Write (ins, buf);
 
 							buf = new byte[5];
-							ins.Read (buf, 0, 5);
+							StrUtils.Read (ins, buf);
 							long rawSize = StrUtils.HexToLong (buf);
 							if (rawSize < 0 || rawSize > MAXPKTSZ) {
 								throw new Exception ("invalid response size: " + rawSize);
 							}
 							int size = (int)rawSize; 
 							buf = new byte[size];
-							ins.Read (buf, 0, size);
+							StrUtils.Read (ins, buf);
 							String jsonStr = NETCHARSET.GetString (buf);
 							Console.WriteLine ("received ->" + jsonStr);
 							JsonObject res = (JsonObject) Json.Parse (jsonStr);
@@ -424,7 +425,10 @@ namespace TORLATIA.Net.CSGFNet {
 					}
 
 
-					conreq = result;
+					if (result == null) {
+						Close ();
+					}
+					conreq = req;
 					return result;
 				} catch (Exception e) {
 					Close ();
@@ -821,16 +825,12 @@ namespace TORLATIA.Net.CSGFNet {
 
 		public void SetEncryption(bool isEnc) {
 			this.isEnc = isEnc;
-			if(this.isEnc && isZip) {
-				isEncZip = true;
-			}
+			isEncZip = this.isEnc && isZip;
 		}
 
 		public void SetZip(bool isZip) {
 			this.isZip = isZip;
-			if(isEnc && this.isZip) {
-				isEncZip = true;
-			}
+			isEncZip = isEnc && this.isZip;
 		}
 
 		public int GetResendRecvCount() {

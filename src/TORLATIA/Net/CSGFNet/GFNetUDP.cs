@@ -271,9 +271,10 @@ namespace TORLATIA.Net.CSGFNet
         {
           IPHostEntry ip;
           ip = Dns.GetHostEntry(host);
-          if (ip.AddressList.Length == 0)
+          IPAddress addr = Array.Find(ip.AddressList, a => a.AddressFamily == (isIPv6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork));
+          if (addr == null)
             throw new GFNetException("unknown host name");
-          endpoint = new IPEndPoint(ip.AddressList[0], port);
+          endpoint = new IPEndPoint(addr, port);
         }
 
         sock = new Socket(isIPv6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork,

@@ -12,7 +12,10 @@ namespace TORLATIA.Net.CSGFNet
 
     public static bool ConnectTimeouted(this Socket sock, String addr, int port, int timeout)
     {
-      sock.Connect(addr, port);
+      System.IAsyncResult ar = sock.BeginConnect(addr, port, null, null);
+      if (!Wait(ar, timeout))
+        return false;
+      sock.EndConnect(ar);
       return true;
     }
   }

@@ -325,8 +325,8 @@ namespace TORLATIA.Net.CSGFNet
         {
           body = new byte[pkt.blen];
           StrUtils.Read(s, body);
-          BuildBody(pkt, body, 0, pkt.blen, isEnc, isDebug, isZip, isEncZip);
           pkt.body = body;
+          BuildBody(pkt, body, 0, pkt.blen, isEnc, isDebug, isZip, isEncZip);
         }
         return pkt;
       }
