@@ -59,8 +59,9 @@ public static class Program
     /// <summary>Runs one typed command.</summary>
     public static void Execute(string[] words)
     {
-        string arg = words.Length > 1 ? words[1] : "";
-        float seconds = words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0;
+        bool named = words[0] == "tap" || words[0] == "touch" || words[0] == "release";
+        string arg = named ? string.Join(" ", words.Skip(1)) : words.Length > 1 ? words[1] : "";
+        float seconds = words.Length > 2 && !named ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0;
         switch (words[0])
         {
             case "down":
