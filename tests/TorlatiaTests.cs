@@ -325,7 +325,6 @@ public class TorlatiaTests
                     s.Write(piece);
                     Thread.Sleep(100);
                 }
-                Thread.Sleep(1000);
             }
             catch (System.IO.IOException)
             {
