@@ -47,7 +47,7 @@ public class Survivor : Context
     public GameObject holdPoint;
     public SkeletonAnimation matchAnimation;
 
-    private int moveType = 0;
+    private int moveType = ACTION_STAND;
 
     // Appear
     private Context.AppearType appearType; 
@@ -176,12 +176,12 @@ public class Survivor : Context
                     transform.localPosition = new Vector3(appearLoc.x, appearLoc.y, appearLoc.z);
                     break;
                 case Context.AppearType.Left:
-                    Direction(12);
+                    Direction(ACTION_MOVE_RIGHT);
                     transform.localPosition = new Vector3(appearLoc.x - 1, appearLoc.y, appearLoc.z);
                     Walk("Walk");
                     break;
                 case Context.AppearType.Right:
-                    Direction(11);
+                    Direction(ACTION_MOVE_LEFT);
                     transform.localPosition = new Vector3(appearLoc.x + 1, appearLoc.y, appearLoc.z);
                     Walk("Walk");
                     break;
@@ -221,21 +221,21 @@ public class Survivor : Context
                 switch (e.Data.ToString())
                 {
                     case "X":
-                        moveType = 21;
+                        moveType = ACTION_MOVE_CLIMB_SLIDE;
                         break;
                     case "Y":
-                        moveType = 22;
+                        moveType = ACTION_MOVE_CLIMB_UP;
                         break;
                     case "End":
                         switch (climbType)
                         {
-                            case 1:
+                            case CLIMB_JUMP:
                                 characterHeight += 3;
                                 break;
-                            case 2:
+                            case CLIMB_HIGH:
                                 characterHeight += 2;
                                 break;
-                            case 3:
+                            case CLIMB_LOW:
                                 characterHeight += 1;
                                 break;
                         }
@@ -245,7 +245,7 @@ public class Survivor : Context
                 break;
             case "Crawl_Ready":
                 state = State.Crawl;
-                moveType = 32;
+                moveType = ACTION_MOVE_CRAWL_STOP;
                 animation.loop = true;
                 animation.AnimationName = "Crawl";
                 animation.timeScale = 0f;
@@ -262,25 +262,25 @@ public class Survivor : Context
                 }
                 break;
             case "Climb_Ladder_Stand":
-                ((Collider2D)collider).isTrigger = false;
+                collider.isTrigger = false;
                 Stand();
                 canClimb = true;
-                climbType = 21;
+                climbType = CLIMB_LADDER_TOP;
                 break;
             case "Climb_Ladder_Down":
                 state = State.Ladder;
-                ((Collider2D)collider).isTrigger = false;
+                collider.isTrigger = false;
                 animation.loop = true; 
                 animation.AnimationName = "Climb_Ladder"; 
                 switch (currentMoveType) 
                 { 
-                    case 14:
+                    case ACTION_MOVE_DOWN:
                         animation.timeScale = 1f;
-                        moveType = 42;
+                        moveType = ACTION_MOVE_LADDER_DOWN;
                         break; 
                     default:
                         animation.timeScale = 0f;
-                        moveType = 43;
+                        moveType = ACTION_MOVE_LADDER_STOP;
                         break; 
                 } 
                 break;
@@ -320,19 +320,19 @@ public class Survivor : Context
                     case "End":
                         switch (currentMoveType)
                         {
-                            case 11:
+                            case ACTION_MOVE_LEFT:
                                 state = State.Walk;
                                 rigidbody.gravityScale = 1; 
-                                Direction(11);
+                                Direction(ACTION_MOVE_LEFT);
                                 Walk("Walk");
-                                moveType = 11; 
+                                moveType = ACTION_MOVE_LEFT; 
                                 break; 
-                            case 12:
+                            case ACTION_MOVE_RIGHT:
                                 state = State.Walk;
                                 rigidbody.gravityScale = 1;
-                                Direction(12);
+                                Direction(ACTION_MOVE_RIGHT);
                                 Walk("Walk");
-                                moveType = 12; 
+                                moveType = ACTION_MOVE_RIGHT; 
                                 break; 
                             default:
                                 Stand();
@@ -455,17 +455,17 @@ public class Survivor : Context
                         }
                         switch (currentMoveType)
                         {
-                            case 11:
+                            case ACTION_MOVE_LEFT:
                                 state = State.Walk;
-                                Direction(11);
+                                Direction(ACTION_MOVE_LEFT);
                                 Walk("Walk");
-                                moveType = 11; 
+                                moveType = ACTION_MOVE_LEFT; 
                                 break; 
-                            case 12: 
+                            case ACTION_MOVE_RIGHT: 
                                 state = State.Walk;
-                                Direction(12);
+                                Direction(ACTION_MOVE_RIGHT);
                                 Walk("Walk");
-                                moveType = 12; 
+                                moveType = ACTION_MOVE_RIGHT; 
                                 break; 
                             default:
                                 Stand();
@@ -593,90 +593,90 @@ public class Survivor : Context
         switch (moveType)
         {
             #region Move
-            case 0:
-            case 7: // Default
+            case ACTION_STAND:
+            case ACTION_MATCH: // Default
                 SetBreathe(-0.3f);
                 break;
-            case 11:
-            case 12: // Walk
-            case 71:
-            case 72: // Match Walk
+            case ACTION_MOVE_LEFT:
+            case ACTION_MOVE_RIGHT: // Walk
+            case ACTION_MATCH_LEFT:
+            case ACTION_MATCH_RIGHT: // Match Walk
                 SetBreathe(-0.2f); 
                 Transfer(Vector3.right, WalkSpd);
                 AdjustZAxis();
                 break;
-            case 21: // Climb X
+            case ACTION_MOVE_CLIMB_SLIDE: // Climb X
                 SetBreathe(-0.1f); 
                 Transfer(Vector3.right, 0.7f);
                 break;
-            case 22: // Climb Y
+            case ACTION_MOVE_CLIMB_UP: // Climb Y
                 SetBreathe(-0.1f);
                 Transfer(Vector3.up, climbCoefficient[climbCoefficientType]);
                 break;
-            case 31:
-            case 33: // Crawl Walk
+            case ACTION_MOVE_CRAWL_LEFT:
+            case ACTION_MOVE_CRAWL_RIGHT: // Crawl Walk
                 SetBreathe(-0.1f);
                 Transfer(Vector3.right, CrawlSpd);
                 break;
-            case 41: // Ladder Up
+            case ACTION_MOVE_LADDER_UP: // Ladder Up
                 SetBreathe(-0.1f);
                 Transfer(Vector3.up, LadderSpd);
                 break; 
-            case 42: // Ladder Down
+            case ACTION_MOVE_LADDER_DOWN: // Ladder Down
                 SetBreathe(-0.1f);
                 Transfer(Vector3.down, LadderSpd);
                 break; 
-            case 44:
+            case ACTION_MOVE_LADDER_EDGE_UP:
                 SetBreathe(-0.1f);
                 Transfer(Vector3.up, 0.7f);
                 break; 
-            case 45: 
+            case ACTION_MOVE_LADDER_EDGE_DOWN: 
                 SetBreathe(-0.1f);
                 Transfer(Vector3.down, 0.7f);
                 break; 
-            case 51:
-            case 52: // Push Heavy
+            case ACTION_HOLD_PUSH_LEFT:
+            case ACTION_HOLD_PUSH_RIGHT: // Push Heavy
                 SetBreathe(-0.05f);
                 Transfer(Vector3.right, PushSpd);
                 AdjustZAxis();
                 break;
-            case 53:
-            case 54: // Push
+            case ACTION_HOLD_BOTH_PUSH_LEFT:
+            case ACTION_HOLD_BOTH_PUSH_RIGHT: // Push
                 SetBreathe(-0.05f); 
                 Transfer(Vector3.right, PushSpd);
                 AdjustZAxis();
                 break;
-            case 55:
-            case 56: // Pull
+            case ACTION_HOLD_BOTH_PULL_LEFT:
+            case ACTION_HOLD_BOTH_PULL_RIGHT: // Pull
                 SetBreathe(-0.05f); 
                 Transfer(Vector3.left, PullSpd);
                 AdjustZAxis();
                 break;
-            case 6: 
+            case ACTION_HIDE: 
                 SetBreathe(0.2f);
                 break;
-            case 61:
-            case 62: // Hide Move
+            case ACTION_HIDE_LEFT:
+            case ACTION_HIDE_RIGHT: // Hide Move
                 SetBreathe(0.25f); 
                 Transfer(Vector3.right, HideSpd);
                 AdjustZAxis();
                 break;
             #endregion
             #region Time
-            case 1:
-            case 2:
-            case 3:
-            case 4:
-            case 5: // Hold
-            case 8: // Land
+            case ACTION_MOVE:
+            case ACTION_MOVE_CLIMB:
+            case ACTION_MOVE_CRAWL:
+            case ACTION_MOVE_LADDER:
+            case ACTION_HOLD: // Hold
+            case ACTION_LAND: // Land
             case 9:
             case 10:
-            case 13:
-            case 14:
-            case 32: // Crawl Idle
-            case 34:
-            case 35:
-            case 43: // Ladder Idle
+            case ACTION_MOVE_UP:
+            case ACTION_MOVE_DOWN:
+            case ACTION_MOVE_CRAWL_STOP: // Crawl Idle
+            case ACTION_MOVE_CRAWL_READY:
+            case ACTION_MOVE_CRAWL_STAND:
+            case ACTION_MOVE_LADDER_STOP: // Ladder Idle
             case 46:
             case 47:
             case 48:
@@ -740,17 +740,17 @@ public class Survivor : Context
         moveType = type;
         switch (type)
         {
-            case 11:
+            case ACTION_MOVE_LEFT:
                 state = State.Walk;
-                Direction(11);
+                Direction(ACTION_MOVE_LEFT);
                 Walk("Walk");
                 break;
-            case 12:
+            case ACTION_MOVE_RIGHT:
                 state = State.Walk;
-                Direction(12);
+                Direction(ACTION_MOVE_RIGHT);
                 Walk("Walk");
                 break; 
-            case 13:
+            case ACTION_MOVE_UP:
                 if (isElevator)
                 {
                     MoveElevator(type);
@@ -760,7 +760,7 @@ public class Survivor : Context
                     Climb();
                 }
                 break; 
-            case 14:
+            case ACTION_MOVE_DOWN:
                 if (isElevator)
                 {
                     MoveElevator(type);
@@ -777,19 +777,19 @@ public class Survivor : Context
         currentMoveType = type;
         switch (type)
         {
-            case 11:
-                Direction(11);
+            case ACTION_MOVE_LEFT:
+                Direction(ACTION_MOVE_LEFT);
                 animation.timeScale = 1f;
-                moveType = 31;
+                moveType = ACTION_MOVE_CRAWL_LEFT;
                 break;
-            case 12:
-                Direction(12);
+            case ACTION_MOVE_RIGHT:
+                Direction(ACTION_MOVE_RIGHT);
                 animation.timeScale = 1f;
-                moveType = 33;
+                moveType = ACTION_MOVE_CRAWL_RIGHT;
                 break;
             default:
                 animation.timeScale = 0f;
-                moveType = 32;
+                moveType = ACTION_MOVE_CRAWL_STOP;
                 break;
         }
     }
@@ -798,20 +798,20 @@ public class Survivor : Context
         currentMoveType = type;
         switch (type)
         {
-            case 13:
+            case ACTION_MOVE_UP:
                 animation.timeScale = 1f;
-                moveType = 41;
+                moveType = ACTION_MOVE_LADDER_UP;
                 break;
-            case 14:
+            case ACTION_MOVE_DOWN:
                 animation.timeScale = 1f;
-                moveType = 42;
+                moveType = ACTION_MOVE_LADDER_DOWN;
                 break;
-            case 44: 
-            case 45: 
+            case ACTION_MOVE_LADDER_EDGE_UP: 
+            case ACTION_MOVE_LADDER_EDGE_DOWN: 
                 break;
             default:
                 animation.timeScale = 0f;
-                moveType = 43;
+                moveType = ACTION_MOVE_LADDER_STOP;
                 break;
         }
     }
@@ -820,7 +820,7 @@ public class Survivor : Context
         currentMoveType = type;
         switch (type)
         {
-            case 11:
+            case ACTION_MOVE_LEFT:
                 switch (holdType)
                 {
                     case HOLD_PUSHONLY:
@@ -828,7 +828,7 @@ public class Survivor : Context
                         {
                             MoveHoldSound(true);
                             Walk("Push_Heavy");
-                            moveType = 51;
+                            moveType = ACTION_HOLD_PUSH_LEFT;
                         }
                         else
                         {
@@ -840,22 +840,22 @@ public class Survivor : Context
                     case HOLD_PUSHANDPULL:
                         if (type == holdDirection)
                         {
-                            Direction(11);
+                            Direction(ACTION_MOVE_LEFT);
                             MoveHoldSound(true);
                             Walk("Push");
-                            moveType = 53;
+                            moveType = ACTION_HOLD_BOTH_PUSH_LEFT;
                         }
                         else
                         {
-                            Direction(12);
+                            Direction(ACTION_MOVE_RIGHT);
                             MoveHoldSound(true);
                             Walk("Pull");
-                            moveType = 55;
+                            moveType = ACTION_HOLD_BOTH_PULL_LEFT;
                         }
                         break;
                 }
                 break;
-            case 12:
+            case ACTION_MOVE_RIGHT:
                 switch (holdType)
                 {
                     case HOLD_PUSHONLY:
@@ -863,7 +863,7 @@ public class Survivor : Context
                         {
                             MoveHoldSound(true);
                             Walk("Push_Heavy");
-                            moveType = 52;
+                            moveType = ACTION_HOLD_PUSH_RIGHT;
                         }
                         else
                         {
@@ -875,17 +875,17 @@ public class Survivor : Context
                     case HOLD_PUSHANDPULL:
                         if (type == holdDirection)
                         {
-                            Direction(12);
+                            Direction(ACTION_MOVE_RIGHT);
                             MoveHoldSound(true);
                             Walk("Push");
-                            moveType = 54;
+                            moveType = ACTION_HOLD_BOTH_PUSH_RIGHT;
                         }
                         else
                         {
-                            Direction(11);
+                            Direction(ACTION_MOVE_LEFT);
                             MoveHoldSound(true);
                             Walk("Pull");
-                            moveType = 56;
+                            moveType = ACTION_HOLD_BOTH_PULL_RIGHT;
                         }
                         break;
                 }
@@ -918,15 +918,15 @@ public class Survivor : Context
         currentMoveType = type;
         switch (type)
         {
-            case 11:
-                Direction(11);
+            case ACTION_MOVE_LEFT:
+                Direction(ACTION_MOVE_LEFT);
                 Walk("Hide_Move");
-                moveType = 61;
+                moveType = ACTION_HIDE_LEFT;
                 break;
-            case 12:
-                Direction(12);
+            case ACTION_MOVE_RIGHT:
+                Direction(ACTION_MOVE_RIGHT);
                 Walk("Hide_Move");
-                moveType = 62;
+                moveType = ACTION_HIDE_RIGHT;
                 break;
         }
     }
@@ -939,15 +939,15 @@ public class Survivor : Context
         currentMoveType = type;
         switch (type)
         {
-            case 11:
-                Direction(11);
+            case ACTION_MOVE_LEFT:
+                Direction(ACTION_MOVE_LEFT);
                 Walk("Walk_Light");
-                moveType = 71;
+                moveType = ACTION_MATCH_LEFT;
                 break;
-            case 12:
-                Direction(12);
+            case ACTION_MOVE_RIGHT:
+                Direction(ACTION_MOVE_RIGHT);
                 Walk("Walk_Light");
-                moveType = 72;
+                moveType = ACTION_MATCH_RIGHT;
                 break;
         }
     }
@@ -955,14 +955,14 @@ public class Survivor : Context
     {
         switch (type)
         {
-            case 13:
+            case ACTION_MOVE_UP:
                 if (elevator.CanMoveUp())
                 {
                     soundMgr.LoopEffectSound("Effect_Elevator");
                     elevator.MoveUp(this);
                 }
                 break;
-            case 14:
+            case ACTION_MOVE_DOWN:
                 if (elevator.CanMoveDown())
                 {
                     soundMgr.LoopEffectSound("Effect_Elevator");
@@ -974,7 +974,7 @@ public class Survivor : Context
 
     public void Stop(int type)
     {
-        currentMoveType = 0;
+        currentMoveType = ACTION_STAND;
         switch (state)
         {
             case State.Climb:
@@ -1012,12 +1012,12 @@ public class Survivor : Context
     {
         switch (type)
         {
-            case 11:
-                Direction(11);
+            case ACTION_MOVE_LEFT:
+                Direction(ACTION_MOVE_LEFT);
                 Stand();
                 break;
-            case 12:
-                Direction(12);
+            case ACTION_MOVE_RIGHT:
+                Direction(ACTION_MOVE_RIGHT);
                 Stand();
                 break;
         }
@@ -1026,10 +1026,10 @@ public class Survivor : Context
     {
         switch (type)
         {
-            case 11:
-            case 12:
+            case ACTION_MOVE_LEFT:
+            case ACTION_MOVE_RIGHT:
                 animation.timeScale = 0f;
-                moveType = 32;
+                moveType = ACTION_MOVE_CRAWL_STOP;
                 break;
         }
     }
@@ -1037,12 +1037,12 @@ public class Survivor : Context
     {
         switch (type)
         {
-            case 13:
-            case 14:
-                if (moveType != 44 && moveType != 45)
+            case ACTION_MOVE_UP:
+            case ACTION_MOVE_DOWN:
+                if (moveType != ACTION_MOVE_LADDER_EDGE_UP && moveType != ACTION_MOVE_LADDER_EDGE_DOWN)
                 {
                     animation.timeScale = 0f;
-                    moveType = 43; 
+                    moveType = ACTION_MOVE_LADDER_STOP; 
                 } 
                 break;
         }
@@ -1051,12 +1051,12 @@ public class Survivor : Context
     { 
         switch (type) 
         { 
-            case 11:
-            case 12: 
+            case ACTION_MOVE_LEFT:
+            case ACTION_MOVE_RIGHT: 
                 MoveHoldSound(false);
                 animation.loop = false;
                 animation.AnimationName = "Hold"; 
-                moveType = 5; 
+                moveType = ACTION_HOLD; 
                 break; 
         } 
     }
@@ -1064,18 +1064,18 @@ public class Survivor : Context
     {
         switch (currentMoveType)
         {
-            case 11:
-                Direction(11);
+            case ACTION_MOVE_LEFT:
+                Direction(ACTION_MOVE_LEFT);
                 Walk("Hide_Move");
-                moveType = 61; 
+                moveType = ACTION_HIDE_LEFT; 
                 break; 
-            case 12:
-                Direction(12);
+            case ACTION_MOVE_RIGHT:
+                Direction(ACTION_MOVE_RIGHT);
                 Walk("Hide_Move");
-                moveType = 62; 
+                moveType = ACTION_HIDE_RIGHT; 
                 break; 
             default:
-                moveType = 6;
+                moveType = ACTION_HIDE;
                 animation.loop = false;
                 animation.AnimationName = "Hide_Stop";
                 break; 
@@ -1089,20 +1089,20 @@ public class Survivor : Context
         }
         switch (currentMoveType) 
         {
-            case 11:
-                Direction(11); 
+            case ACTION_MOVE_LEFT:
+                Direction(ACTION_MOVE_LEFT); 
                 Walk("Walk_Light");
-                moveType = 71;
+                moveType = ACTION_MATCH_LEFT;
                 break; 
-            case 12:
-                Direction(12); 
+            case ACTION_MOVE_RIGHT:
+                Direction(ACTION_MOVE_RIGHT); 
                 Walk("Walk_Light");
-                moveType = 72;
+                moveType = ACTION_MATCH_RIGHT;
                 break; 
             default:
                 animation.loop = true;
                 animation.AnimationName = "Stand_Light";
-                moveType = 7; 
+                moveType = ACTION_MATCH; 
                 break; 
         }
     }
@@ -1117,13 +1117,13 @@ public class Survivor : Context
             case State.HideWalk:
                 switch (type)
                 {
-                    case 5:
+                    case ACTION_HOLD:
                         Hold(isStart);
                         return;
-                    case 6:
+                    case ACTION_HIDE:
                         Hide(isStart);
                         return;
-                    case 7:
+                    case ACTION_MATCH:
                         Match(isStart);
                         return;
                 }
@@ -1141,12 +1141,12 @@ public class Survivor : Context
     {
         switch (type)
         {
-            case 11:
-                characterDirection = 11;
+            case ACTION_MOVE_LEFT:
+                characterDirection = ACTION_MOVE_LEFT;
                 transform.rotation = Quaternion.Euler(0, 180, 0);
                 break;
-            case 12:
-                characterDirection = 12;
+            case ACTION_MOVE_RIGHT:
+                characterDirection = ACTION_MOVE_RIGHT;
                 transform.rotation = Quaternion.Euler(0, 0, 0);
                 break;
         }
@@ -1165,7 +1165,7 @@ public class Survivor : Context
             animation.loop = true;
             animation.AnimationName = "Stand";
         }
-        moveType = 0; 
+        moveType = ACTION_STAND; 
     }
     private void Walk(string type)
     {
@@ -1252,18 +1252,18 @@ public class Survivor : Context
     {
         switch (currentMoveType)
         {
-            case 11:
+            case ACTION_MOVE_LEFT:
                 rigidbody.gravityScale = 1;
-                Direction(11); 
+                Direction(ACTION_MOVE_LEFT); 
                 Walk("Walk");
-                moveType = 11;
+                moveType = ACTION_MOVE_LEFT;
                 state = State.Walk;
                 break; 
-            case 12:
+            case ACTION_MOVE_RIGHT:
                 rigidbody.gravityScale = 1;
-                Direction(12);
+                Direction(ACTION_MOVE_RIGHT);
                 Walk("Walk");
-                moveType = 12;
+                moveType = ACTION_MOVE_RIGHT;
                 state = State.Walk;
                 break; 
             default:
@@ -1278,7 +1278,7 @@ public class Survivor : Context
             return;
         }
         state = State.Ladder;
-        moveType = 41;
+        moveType = ACTION_MOVE_LADDER_UP;
         transform.localPosition = new Vector3(ladderLocX, transform.localPosition.y + 0.1f, transform.localPosition.z);
         rigidbody.gravityScale = 0;
         animation.loop = true;
@@ -1313,7 +1313,7 @@ public class Survivor : Context
         if (characterDirection == holdDirection)
         {
             state = State.Climb;
-            moveType = 34;
+            moveType = ACTION_MOVE_CRAWL_READY;
             animation.loop = false;
             animation.AnimationName = "Crawl_Ready"; 
         }
@@ -1321,8 +1321,8 @@ public class Survivor : Context
     private void LadderDown()
     {
         state = State.Action;
-        moveType = 45;
-        ((Collider2D)collider).isTrigger = true;
+        moveType = ACTION_MOVE_LADDER_EDGE_DOWN;
+        collider.isTrigger = true;
         rigidbody.gravityScale = 0;
         animation.loop = false;
         animation.AnimationName = "Climb_Ladder_Down"; 
@@ -1423,7 +1423,7 @@ public class Survivor : Context
     public void LeaveFromTrap()
     {
         Leave();
-        if (currentMoveType == 11 || currentMoveType == 12)
+        if (currentMoveType == ACTION_MOVE_LEFT || currentMoveType == ACTION_MOVE_RIGHT)
         {
             MoveDefault(currentMoveType);
         }
@@ -1441,7 +1441,7 @@ public class Survivor : Context
             if (state == State.Stand || state == State.Walk || state == State.Match)
             {
                 state = State.Hide;
-                moveType = 6;
+                moveType = ACTION_HIDE;
                 animation.loop = false;
                 animation.AnimationName = "Hide";
             }
@@ -1454,17 +1454,17 @@ public class Survivor : Context
                 soundMgr.PlayEffectSound("Survivor_Hide_Breathout");
                 switch (currentMoveType)
                 {
-                    case 11:
+                    case ACTION_MOVE_LEFT:
                         state = State.Walk; 
-                        Direction(11);
+                        Direction(ACTION_MOVE_LEFT);
                         Walk("Walk");
-                        moveType = 11;  
+                        moveType = ACTION_MOVE_LEFT;  
                         break; 
-                    case 12:
+                    case ACTION_MOVE_RIGHT:
                         state = State.Walk; 
-                        Direction(12);
+                        Direction(ACTION_MOVE_RIGHT);
                         Walk("Walk");
-                        moveType = 12;  
+                        moveType = ACTION_MOVE_RIGHT;  
                         break; 
                     default:
                         Stand(); 
@@ -1480,7 +1480,7 @@ public class Survivor : Context
         if (isStart && UserData.Instance.GetMatchCount() > 0)
         {
             isLightOn = true;
-            moveType = 7; 
+            moveType = ACTION_MATCH; 
             UserData.Instance.AddMatchCount(-1);
             gameMgr.SetMatchCnt();
             state = State.Match;
@@ -1521,11 +1521,11 @@ public class Survivor : Context
             {
                 case Tag.Type.Edge:
                     isLadderEdge = true;
-                    if (moveType == 41)
+                    if (moveType == ACTION_MOVE_LADDER_UP)
                     {
                         state = State.Action;
-                        ((Collider2D)collider).isTrigger = true;
-                        moveType = 44;
+                        collider.isTrigger = true;
+                        moveType = ACTION_MOVE_LADDER_EDGE_UP;
                         animation.loop = false; 
                         animation.AnimationName = "Climb_Ladder_Stand"; 
                     }
@@ -1534,7 +1534,7 @@ public class Survivor : Context
                     if (state == State.Drop)
                     {
                         soundMgr.PlayEffectSound("Survivor_Landing");
-                        moveType = 8;
+                        moveType = ACTION_LAND;
                         animation.loop = false;
                         animation.AnimationName = "Land";
                     }
@@ -1544,7 +1544,7 @@ public class Survivor : Context
                     if (state == State.Drop)
                     {
                         soundMgr.PlayEffectSound("Survivor_Landing");
-                        moveType = 8;
+                        moveType = ACTION_LAND;
                         animation.loop = false;
                         animation.AnimationName = "Land";
                         characterHeight = collision.gameObject.GetComponentInChildren<Box>().climbHeight;
@@ -1604,7 +1604,7 @@ public class Survivor : Context
     }
     private void CheckHoldDirection(Transform t)
     {
-        holdDirection = t.position.x > transform.localPosition.x ? 12 : 11;
+        holdDirection = t.position.x > transform.localPosition.x ? ACTION_MOVE_RIGHT : ACTION_MOVE_LEFT;
     }
     private void OnTriggerEnter2D(Collider2D collider)
     {
@@ -1697,13 +1697,13 @@ public class Survivor : Context
                         holdObject = trap;
                         break;
                 }
-                holdDirection = (moveType % CLIMB_CRAWL) + CLIMB_CRAWL;
+                holdDirection = (moveType % 10) + 10;
                 break;
             case Obstacle.ObstacleType.SideWall:
                 holdSideWall = collider.GetComponent<SideWall>();
                 holdType = HOLD_ACTION_SIDEWALL;
                 canHold = true;
-                holdDirection = (moveType % CLIMB_CRAWL) + CLIMB_CRAWL;
+                holdDirection = (moveType % 10) + 10;
                 break;
             case Obstacle.ObstacleType.Lever:
                 if (holdObject != null)
@@ -1721,7 +1721,7 @@ public class Survivor : Context
                         holdType = HOLD_LEVER_LEVER; 
                         break; 
                 }
-                holdDirection = (moveType % CLIMB_CRAWL) + CLIMB_CRAWL;
+                holdDirection = (moveType % 10) + 10;
                 break;
             case Obstacle.ObstacleType.SignPost:
                 SignPost signPost = collider.GetComponent<SignPost>();
@@ -1733,12 +1733,12 @@ public class Survivor : Context
                 switch (appearType)
                 {
                     case AppearType.Left:
-                        Direction(11);
+                        Direction(ACTION_MOVE_LEFT);
                         appearLoc = new Vector3(transform.localPosition.x - 1, transform.localPosition.y, transform.localPosition.z);
                         Walk("Walk");
                         break; 
                     case AppearType.Right:
-                        Direction(12);
+                        Direction(ACTION_MOVE_RIGHT);
                         appearLoc = new Vector3(transform.localPosition.x + 1, transform.localPosition.y, transform.localPosition.z);
                         Walk("Walk");
                         break; 
@@ -1769,7 +1769,7 @@ public class Survivor : Context
                 {
                     case State.Crawl:
                         state = State.Climb;
-                        moveType = 35;
+                        moveType = ACTION_MOVE_CRAWL_STAND;
                         animation.loop = false;
                         animation.AnimationName = "Crawl_Stand";
                         break;
