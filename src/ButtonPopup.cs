@@ -35,7 +35,7 @@ public class ButtonPopup : DefaultPopup
     {
         switch (popupType)
         {
-            case 0: // 종료
+            case POPUP_TYPE_EXIT: // 종료
                 switch (Singleton<GameData>.Instance.language_suffix)
                 {
                     case "C":
@@ -51,16 +51,16 @@ public class ButtonPopup : DefaultPopup
                         text.text = "게임을 종료하시겠습니까?";
                         break;
                 }
-                btn1_type = 8;
+                btn1_type = POPUP_NOTIFY_EXIT;
                 btn1.sprite = Resources.Load<Sprite>("PopupBtn/Btn_Exit_" + Singleton<GameData>.Instance.language_suffix);
                 btn1.rectTransform.localPosition = new Vector3(0, -120, 0);
                 btn1.SetNativeSize();
-                btn2_type = 0;
+                btn2_type = POPUP_NOTIFY_CLOSE;
                 btn2.sprite = Resources.Load<Sprite>("PopupBtn/Btn_Continue_" + Singleton<GameData>.Instance.language_suffix);
                 btn2.rectTransform.localPosition = new Vector3(250, -120, 0);
                 btn2.SetNativeSize();
                 break;
-            case 2: // 각 챕터 재도전
+            case POPUP_TYPE_RESTART: // 각 챕터 재도전
                 switch (Singleton<GameData>.Instance.language_suffix)
                 {
                     case "C":
@@ -76,16 +76,16 @@ public class ButtonPopup : DefaultPopup
                         text.text = "기존에 플레이했던 데이터는 사라지게 됩니다.\n이 챕터를 처음부터 다시 플레이하시겠습니까?";
                         break;
                 }
-                btn1_type = 3;
+                btn1_type = POPUP_NOTIFY_RESTART;
                 btn1.sprite = Resources.Load<Sprite>("PopupBtn/Btn_Start_" + Singleton<GameData>.Instance.language_suffix);
                 btn1.rectTransform.localPosition = new Vector3(110, -130, 0);
                 btn1.SetNativeSize();
-                btn2_type = 0;
+                btn2_type = POPUP_NOTIFY_CLOSE;
                 btn2.sprite = Resources.Load<Sprite>("PopupBtn/Btn_Cancle_" + Singleton<GameData>.Instance.language_suffix);
                 btn2.rectTransform.localPosition = new Vector3(300, -130, 0);
                 btn2.SetNativeSize();
                 break;
-            case 4: // 일시정지
+            case POPUP_TYPE_PAUSE: // 일시정지
                 switch (Singleton<GameData>.Instance.language_suffix)
                 {
                     case "C":
@@ -101,11 +101,11 @@ public class ButtonPopup : DefaultPopup
                         text.text = "게임을 처음부터 다시 시작하겠습니까?";
                         break;
                 }
-                btn1_type = 4;
+                btn1_type = POPUP_NOTIFY_BACK;
                 btn1.sprite = Resources.Load<Sprite>("PopupBtn/Btn_Title_" + Singleton<GameData>.Instance.language_suffix);
                 btn1.rectTransform.localPosition = new Vector3(0, -120, 0);
                 btn1.SetNativeSize();
-                btn2_type = 7;
+                btn2_type = POPUP_NOTIFY_REPLAY;
                 btn2.sprite = Resources.Load<Sprite>("PopupBtn/Btn_Replay_" + Singleton<GameData>.Instance.language_suffix);
                 btn2.rectTransform.localPosition = new Vector3(230, -120, 0);
                 btn2.SetNativeSize();
@@ -116,7 +116,7 @@ public class ButtonPopup : DefaultPopup
 
     public void ButtonClose()
     {
-        listener.Notify(0, null, null);
+        listener.Notify(POPUP_NOTIFY_CLOSE, null, null);
     }
 
     public void Button1()

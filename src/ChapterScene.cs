@@ -98,13 +98,13 @@ public class ChapterScene : DefaultScene, PopupListener
 
         chosenChapter = idx;
         if (idx == 1)
-            popupMgr.OpenButtonPopup(2, this);  // 2. popup_chapterRetry
+            popupMgr.OpenButtonPopup(POPUP_TYPE_RESTART, this);  // 2. popup_chapterRetry
         else
         {
             if (comp_chapter[idx - 1] || (idx >= 2 && comp_chapter[idx - 2]))
-                popupMgr.OpenButtonPopup(2, this);  // 2. popup_chapterRetry
+                popupMgr.OpenButtonPopup(POPUP_TYPE_RESTART, this);  // 2. popup_chapterRetry
             else
-                popupMgr.OpenMessagePopup(5, this);
+                popupMgr.OpenMessagePopup(POPUP_TYPE_NOT_OPEN, this);
         }
     }
     #endregion
@@ -113,10 +113,10 @@ public class ChapterScene : DefaultScene, PopupListener
     {
         switch (type)
         {
-            case 0:
+            case POPUP_NOTIFY_CLOSE:
                 popupMgr.ClosePopup();
                 break;
-            case 3:
+            case POPUP_NOTIFY_RESTART:
                 popupMgr.ClosePopup();
                 ApplicationStateManager.AfterApplicationFocus -= AfterApplicationFocus;
 

@@ -66,7 +66,7 @@ public class GameScene : DefaultScene, PreLoadingListener, PopupListener, NetLis
             SetMatchCnt();
             if (isOpenMatchBoxPopup)
             {
-                popupMgr.OpenMessagePopup(11, this);
+                popupMgr.OpenMessagePopup(POPUP_TYPE_MATCH, this);
             }
         }
     }
@@ -151,7 +151,7 @@ public class GameScene : DefaultScene, PreLoadingListener, PopupListener, NetLis
     {
         if (Singleton<Controller>.Instance.GetButtonDownEscapeInGame() || Singleton<Controller>.Instance.GetButtonDownEscape())
         {
-            Notify(0, null, null);
+            Notify(POPUP_NOTIFY_CLOSE, null, null);
         }
     }
 
@@ -159,7 +159,7 @@ public class GameScene : DefaultScene, PreLoadingListener, PopupListener, NetLis
     {
         Time.timeScale = 0;
         soundMgr.PlayEffectSound("Effect_Touch");
-        popupMgr.OpenButtonPopup(4, this, OnBackPausePopup);    // 4. popup_pause
+        popupMgr.OpenButtonPopup(POPUP_TYPE_PAUSE, this, OnBackPausePopup);    // 4. popup_pause
     }
 
     public void GoTitle()
@@ -196,27 +196,27 @@ public class GameScene : DefaultScene, PreLoadingListener, PopupListener, NetLis
 
     public void Notify(int type, Json data, GameObject obj)
     {
-        Time.timeScale = LocalDataManager.GetTurboMode() ? 3 : 1;
+        Time.timeScale = LocalDataManager.GetTurboMode() ? TURBO_TIMESCALE : NORMAL_TIMESCALE;
         switch (type)
         {
-            case 0:
+            case POPUP_NOTIFY_CLOSE:
                 popupMgr.ClosePopup();
                 isOpenPausePopup = false;
                 break;
-            case 23:
+            case POPUP_NOTIFY_REWARD_MATCH:
                 popupMgr.ClosePopup();
                 break;
-            case 4:
+            case POPUP_NOTIFY_BACK:
                 popupMgr.ClosePopup();
                 GoTitle();
                 break;
-            case 7:
+            case POPUP_NOTIFY_REPLAY:
                 popupMgr.ClosePopup();
                 Singleton<GameData>.Instance.SetContinuePoint(0);
                 Singleton<GameData>.Instance.SetReStart();
                 Restart();
                 break;
-            case 13:
+            case POPUP_NOTIFY_DIE:
                 popupMgr.ClosePopup();
                 gameMgr.GameOver();
                 break;
@@ -235,13 +235,13 @@ public class GameScene : DefaultScene, PreLoadingListener, PopupListener, NetLis
 
     public void NetComp(int type, Json j)
     {
-        if (type == 6)
+        if (type == NETWORK_USE_CONTINUE)
             compContinue = true;
     }
 
     public void OnNetError(int type)
     {
-        if (type == 6)
+        if (type == NETWORK_USE_CONTINUE)
             isNetErr = true;
     }
 }

@@ -21,30 +21,30 @@ public class LanguagePopup : DefaultPopup
 
     public void ButtonClose()
     {
-        listener.Notify(0, null, null);
+        listener.Notify(POPUP_NOTIFY_CLOSE, null, null);
     }
 
     public void ButtonEnglish()
     {
         Singleton<GameData>.Instance.language_suffix = "E";
-        listener.Notify(22, null, null);
+        listener.Notify(POPUP_NOTIFY_LANGUAGE, null, null);
     }
 
     public void ButtonJapanese()
     {
         Singleton<GameData>.Instance.language_suffix = "J";
-        listener.Notify(22, null, null);
+        listener.Notify(POPUP_NOTIFY_LANGUAGE, null, null);
     }
 
     public void ButtonKorean()
     {
         Singleton<GameData>.Instance.language_suffix = "K";
-        listener.Notify(22, null, null);
+        listener.Notify(POPUP_NOTIFY_LANGUAGE, null, null);
     }
 
     public void ButtonChinese()
     {
         Singleton<GameData>.Instance.language_suffix = "C";
-        listener.Notify(22, null, null);
+        listener.Notify(POPUP_NOTIFY_LANGUAGE, null, null);
     }
 }

@@ -15,7 +15,7 @@ public class MessagePopup : DefaultPopup
     {
         switch (popupType)
         {
-            case 5: // 이전 챕터 미완료
+            case POPUP_TYPE_NOT_OPEN: // 이전 챕터 미완료
                 text.fontSize = 32;
                 switch (Singleton<GameData>.Instance.language_suffix)
                 {
@@ -32,9 +32,9 @@ public class MessagePopup : DefaultPopup
                         text.text = "이전 챕터를 클리어 해야합니다.";
                         break;
                 }
-                notifyType = 0;
+                notifyType = POPUP_NOTIFY_CLOSE;
                 break;
-            case 11: // 엔딩 후 성냥 보상
+            case POPUP_TYPE_MATCH: // 엔딩 후 성냥 보상
                 text.fontSize = 36;
                 switch (Singleton<GameData>.Instance.language_suffix)
                 {
@@ -51,7 +51,7 @@ public class MessagePopup : DefaultPopup
                         text.text = "성냥을 획득하였습니다.";
                         break;
                 }
-                notifyType = 23;
+                notifyType = POPUP_NOTIFY_REWARD_MATCH;
                 break;
         }
         listener = l;
