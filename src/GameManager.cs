@@ -72,7 +72,7 @@ public class GameManager : Context
         survivor.SetManager(this, stage, start);
 
         // 스타트 포인트 숨김
-        ((Component)start).gameObject.SetActive(false);
+        start.gameObject.SetActive(false);
 
         // 이어하기가 아닐 경우 데이터 초기화
         if (!IsContinue)

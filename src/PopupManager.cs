@@ -71,7 +71,7 @@ public class PopupManager : Context
         obj.transform.localScale = new Vector3(1, 1, 1);
 
         DefaultPopup popup = obj.GetComponent<DefaultPopup>();
-        obj.GetComponent<DefaultPopup>().Init();
+        popup.Init();
 
         Singleton<SoundManager>.Instance.PlayEffectSound("UI_Popup");
 

@@ -458,7 +458,7 @@ public class Zombie : Context
     }
     private bool IsThereObstacleBetweenZombieAndTarget(Collider2D target)
     {
-        return (Physics2D.Linecast(Vector3.up * 0.3f + (Vector3)transform.position, Vector3.up * 0.3f + (Vector3)target.transform.position,
+        return (Physics2D.Linecast(Vector3.up * 0.3f + transform.position, Vector3.up * 0.3f + target.transform.position,
             ~(LayerMask.GetMask("Zombie") | LayerMask.GetMask("Border") | LayerMask.GetMask("Trap")))).collider == target ? false : true;
     }
 

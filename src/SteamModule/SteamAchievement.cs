@@ -48,7 +48,7 @@ namespace SteamModule
             info = new Dictionary<string, bool>();
             var names = System.Enum.GetNames(typeof(AchievementName));
             string keyString;
-            bool value = new bool();
+            bool value;
             foreach (var name in names)
             {
                 keyString = PREFFIX + name;

@@ -68,7 +68,7 @@ public class XObjectPool : System.IDisposable,System.Collections.IEnumerable {
 
 	public void AddObject(){
 		if (createCnt < maxCnt) {
-			GameObject obj = GameObject.Instantiate(originalObject) as GameObject;
+			GameObject obj = GameObject.Instantiate(originalObject);
 			obj.name =  group.name + STR_UNDERBAR + createCnt;
 			xObjList [createCnt] = obj.AddComponent<XObject>();
 			xObjList [createCnt].Init (group.transform);

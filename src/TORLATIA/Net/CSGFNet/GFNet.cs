@@ -576,16 +576,14 @@ namespace TORLATIA.Net.CSGFNet {
 
 		internal Json ProcessProtoEvents(JsonObject evts) {
 
-			var events = evts;
-
-			string command = events.GetString (GFS_JSN_CMD);
+			string command = evts.GetString (GFS_JSN_CMD);
 			if (command != null) {
 				if(GFS_CMD_RECONN.Equals(command)) {
 					Reconnect();
 				}else if(GFS_CMD_USERINFO.Equals(command)) {
 
-					string ckey = events.GetString (GFS_INT_CKEY);
-					string ukey = events.GetString (GFS_INT_UKEY);
+					string ckey = evts.GetString (GFS_INT_CKEY);
+					string ukey = evts.GetString (GFS_INT_UKEY);
 
 					if (!StrUtils.IsNull (ckey)) {
 						variables [GFS_INT_CKEY] = ckey;
@@ -594,10 +592,10 @@ namespace TORLATIA.Net.CSGFNet {
 						variables [GFS_INT_UKEY] = ukey;
 					}
 				}else {
-					throw new GFNetException ("unknown command: " + events.ToJsonString ());
+					throw new GFNetException ("unknown command: " + evts.ToJsonString ());
 				}
 			} else {
-				throw new GFNetException ("command not found in internal protocol: " + events.ToJsonString ());
+				throw new GFNetException ("command not found in internal protocol: " + evts.ToJsonString ());
 			}
 			return null;
 		}
