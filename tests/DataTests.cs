@@ -4,7 +4,7 @@ using TORLATIA.Net.JsonBase;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 4 and 8 (their rules), 11 to 14: controls, progression, sound, achievements, saved data, debug helpers.</summary>
+/// <summary>Controls, progression, sound, achievements, saved data, debug helpers.</summary>
 public class DataTests
 {
     [Fact]

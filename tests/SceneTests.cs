@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1, 2, 9 and 10: the logo, the chapter screen, the pause popup and the popups.</summary>
+/// <summary>The logo, the chapter screen, the pause popup and the popups.</summary>
 public class SceneTests
 {
     private static string Popup(string name)

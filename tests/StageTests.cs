@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 3 to 8: a stage played through the host example's placeholder stage.</summary>
+/// <summary>A stage played through the host example's placeholder stage.</summary>
 public class StageTests
 {
     private static void Type(string commands)
